@@ -7,9 +7,9 @@ using UnityEngine;
 public class APIService
 {
     /// <summary>
-    /// All calls share this single endpoint.
+    /// All calls share this single endpoint; the API_URL setting replaces it when set.
     /// </summary>
-    private static string base_url = "https://api.game-backend.example/api/";
+    private static string base_url = System.Environment.GetEnvironmentVariable("API_URL") ?? "https://api.game-backend.example/api/";
 
     #region Set Params
     /// <summary>

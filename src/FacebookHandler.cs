@@ -55,7 +55,7 @@ public class FacebookHandler : MonoBehaviour
 
     void Start()
     {
-
+        InitShareMessage();
     }
 
     /// <summary>

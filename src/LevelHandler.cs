@@ -199,6 +199,10 @@ public class LevelHandler : MonoBehaviour
     {
         Sound.Instance.click();
         string click = UIButton.current.name;
+        ButtonLevelHandler button = DictButtonLevelHandler["A_L_" + (int.Parse(click) + 1)];
+        GameState.currentPlayer = button.map_player;
+        ShowLevelInfo();
+        APIService.GetLeaderboard(APIManager.token, button.leaderboard_id, "10");
     }
 
 
