@@ -122,6 +122,8 @@ namespace UnityEngine
             Engine.roots.Add(this);
         }
 
+        public bool activeSelf { get { return active; } }
+
         public bool activeInHierarchy
         {
             get { return active && (transform.parent == null || transform.parent.gameObject.activeInHierarchy); }
@@ -391,6 +393,7 @@ namespace UnityEngine
                     Object.Destroy(root);
             }
             Time.timeSinceLevelLoad = 0;
+            Console.WriteLine("Scene " + scene + " loads");
             SceneManagement.SceneManager.activeScene = scene;
             building = true;
             SceneManagement.SceneManager.builder(scene);
