@@ -129,7 +129,7 @@ public class UICenterOnChild : MonoBehaviour
         UIPanel panel = transform.parent.GetComponent<UIPanel>();
         panel.clipOffset = target.localPosition;
         panel.transform.localPosition = new Vector3(-target.localPosition.x, -target.localPosition.y, 0);
-        Console.WriteLine(panel.name + " centred on " + target.name);
+        Console.WriteLine(panel.name + " centred on page " + target.parent.children.IndexOf(target));
         if (onCenter != null)
             onCenter(target.gameObject);
     }
