@@ -17,7 +17,7 @@ public static class Program
     public static void Main()
     {
         Scenes.Start();
-        Engine.Run(3);
+        Engine.Run(4);
         string line;
         while (!Application.quitRequested && (line = Console.ReadLine()) != null)
         {
