@@ -80,10 +80,10 @@ public class GameServer
                     LeaderboardData = ranked.Take(limit > 0 ? limit : ranked.Count).Select(p => Entry(ranked, id, p.Key))
                 });
             case "GetTopPlayer":
-                return Reply(Ranked(id).Take(1).Select(p => Entry(Ranked(id), id, p.Key)).FirstOrDefault());
+                return Reply(Top(id));
             case "GetListTopPlayer":
                 var ids = JsonSerializer.Deserialize<string[]>(id);
-                return Reply(new { ListTopPlayer = ids.Where(boards.ContainsKey).Select(i => Entry(Ranked(i), i, Ranked(i)[0].Key)) });
+                return Reply(new { ListTopPlayer = ids.Select(Top).Where(entry => entry != null) });
         }
         if (me == null)
             return new { code = "2001" };
@@ -125,6 +125,15 @@ public class GameServer
             ? boards.GetValueOrDefault(id) ?? new Dictionary<string, long>()
             : users.Values.Select(u => new KeyValuePair<string, long>(u, boards.Values.Sum(b => b.GetValueOrDefault(u))));
         return scores.OrderByDescending(p => p.Value).ToList();
+    }
+
+    /// <summary>
+    /// The best entry of a leaderboard, or null while it has none.
+    /// </summary>
+    object Top(string id)
+    {
+        var ranked = Ranked(id);
+        return ranked.Count == 0 ? null : Entry(ranked, id, ranked[0].Key);
     }
 
     /// <summary>
