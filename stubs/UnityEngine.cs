@@ -387,11 +387,7 @@ namespace UnityEngine
         {
             string scene = pendingScene;
             pendingScene = null;
-            foreach (GameObject root in roots.ToArray())
-            {
-                if (!kept.Contains(root))
-                    Object.Destroy(root);
-            }
+            DestroyUnkept();
             Time.timeSinceLevelLoad = 0;
             Console.WriteLine("Scene " + scene + " loads");
             SceneManagement.SceneManager.activeScene = scene;
@@ -402,6 +398,15 @@ namespace UnityEngine
                 Awaken(root);
         }
 
+        static void DestroyUnkept()
+        {
+            foreach (GameObject root in roots.ToArray())
+            {
+                if (!kept.Contains(root))
+                    Object.Destroy(root);
+            }
+        }
+
         /// <summary>
         /// A restart of the app: every object goes, kept or not, and the stand-ins start afresh;
         /// only what PlayerPrefs saved remains.
@@ -409,8 +414,7 @@ namespace UnityEngine
         public static void Reset()
         {
             kept.Clear();
-            foreach (GameObject root in roots.ToArray())
-                Object.Destroy(root);
+            DestroyUnkept();
             coroutines.Clear();
             pendingScene = null;
             Time.time = Time.timeSinceLevelLoad = 0;
