@@ -55,6 +55,12 @@ public class AdMobHandler : MonoBehaviour
 
     void Start()
     {
+        // A later copy, from the scene loaded again, leaves the ads to the kept instance.
+        if (Instance != this)
+        {
+            return;
+        }
+
         // A stored value of 0 means ads are on, and any other value turns them off. OnRemoveAds
         // writes 1 and saves it, so the purchase survives restarts.
         isAds = PlayerPrefs.GetInt("isAds", 0);
@@ -211,7 +217,8 @@ public class AdMobHandler : MonoBehaviour
 
     private void RequestBanner() 			// Banner
     {
-        // The banner sits at the bottom and is shown by HandleAdLoaded as soon as it loads.
+        // The banner sits at the bottom and is shown by HandleAdLoaded each time it loads, while
+        // ads are on.
         bannerView = new BannerView(_Banner, AdSize.SmartBanner, AdPosition.Bottom);
 
         bannerView.OnAdLoaded += HandleAdLoaded;
@@ -261,7 +268,7 @@ public class AdMobHandler : MonoBehaviour
     public void HandleAdLoaded(object sender, EventArgs args) 
     {
         // Show Banner
-        bannerView.Show ();
+        OnShowBanner ();
 
         MonoBehaviour.print("HandleAdLoaded event received.");
     }

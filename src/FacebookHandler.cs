@@ -241,6 +241,7 @@ public class FacebookHandler : MonoBehaviour
 
         // Encode texture into JPG
         byte[] screenshot = tex.EncodeToJPG();
+        Destroy(tex);
 
         WWWForm wwwForm = new WWWForm();
         wwwForm.AddBinaryData("image", screenshot, "Screenshot.jpg");
@@ -283,12 +284,19 @@ public class FacebookHandler : MonoBehaviour
     {
         FB.LogAppEvent("OnOpenPage");
 
-        // If the app link opens, focus leaves the game; a time delta of one second or less is
-        // taken as that not having happened, so the web address opens as a fallback.
-        float timeInMenuScene = Time.timeSinceLevelLoad;
+        // If the app link opens, focus leaves the game and its frames stop until the player comes
+        // back; a real time delta of one second or less half a second later is taken as that not
+        // having happened, so the web address opens as a fallback.
+        float timeInMenuScene = Time.realtimeSinceStartup;
 
         Application.OpenURL(facebookApp);
-        if (Time.timeSinceLevelLoad - timeInMenuScene <= 1.0f)
+        StartCoroutine(OpenAddressUnlessAppOpened(timeInMenuScene));
+    }
+
+    IEnumerator OpenAddressUnlessAppOpened(float timeInMenuScene)
+    {
+        yield return new WaitForSeconds(0.5f);
+        if (Time.realtimeSinceStartup - timeInMenuScene <= 1.0f)
         {
             Application.OpenURL(facebookAddress);
         }

@@ -95,6 +95,14 @@ namespace UnityEngine
             obj.destroyed = true;
         }
 
+        /// <summary>
+        /// Frees an object that is not in a scene, such as a texture.
+        /// </summary>
+        public static void Destroy(Object obj)
+        {
+            obj.destroyed = true;
+        }
+
         public static void DontDestroyOnLoad(GameObject target)
         {
             Engine.kept.Add(target);
@@ -433,6 +441,12 @@ namespace UnityEngine
         public static float time;
         public static float deltaTime;
         public static float timeSinceLevelLoad;
+        static readonly System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
+
+        /// <summary>
+        /// Real time, which goes on while no frames run.
+        /// </summary>
+        public static float realtimeSinceStartup { get { return (float)clock.Elapsed.TotalSeconds; } }
     }
 
     public enum KeyCode { Escape }
@@ -599,7 +613,7 @@ namespace UnityEngine
     /// <summary>
     /// A renderer stand-in: nothing is drawn, so the pixels read from the screen are blank.
     /// </summary>
-    public class Texture2D
+    public class Texture2D : Object
     {
         readonly byte[] pixels;
 

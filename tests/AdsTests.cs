@@ -1,7 +1,10 @@
 using System.Linq;
 using System.Text.RegularExpressions;
+using System.Threading;
 using Facebook.Unity;
+using GoogleMobileAds.Api;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 public class AdsTests
@@ -58,6 +61,11 @@ public class AdsTests
         Ads.On_ShowRewardVideo();
         Assert.Contains("Unity Ads video", Game.Printed());
         Assert.Equal(30, StoreHandler.Instance.diamond);
+        // Loading again brings a second manager; only the kept one sets ads up and rewards.
+        SceneManager.LoadSceneAsync(ObjectTag.LOADING);
+        Engine.Run(4);
+        Ads.OnShowRewardVideo();
+        Assert.Equal(40, StoreHandler.Instance.diamond);
     }
 
     [Fact]
@@ -72,6 +80,7 @@ public class AdsTests
         Assert.Equal(1, PlayerPrefs.GetInt("isAds"));
         Assert.Contains("Banner hidden", Game.Printed());
         Ads.OnShowBanner();
+        Ads.bannerView.LoadAd(new AdRequest.Builder().Build());
         for (int i = 0; i < 5; i++)
             Ads.OnShowInterstitial();
         Assert.DoesNotContain("shown", Game.Printed());
@@ -122,9 +131,15 @@ public class AdsTests
         Game.Printed();
         FacebookHandler.Instance.OnInviteFriend();
         FacebookHandler.Instance.OnOpenPage();
+        Engine.Run(1);
         string printed = Game.Printed();
         Assert.Contains("Facebook: invite to https://fb.me/", printed);
         Assert.Contains("Opens fb://profile/", printed);
         Assert.Contains("Opens https://www.facebook.com/", printed);
+        // The app opened: the game stops while the player is in it, and the address stays shut.
+        FacebookHandler.Instance.OnOpenPage();
+        Thread.Sleep(1100);
+        Engine.Run(1);
+        Assert.DoesNotContain("Opens https://www.facebook.com/", Game.Printed());
     }
 }
