@@ -206,8 +206,7 @@ public class APIManager : MonoBehaviour
             GameState.Player.user_rank = userdata.user_rank;
         }
 
-        JSONObject list_data_json = new JSONObject();
-        list_data_json = data.GetField("ListFriend");
+        JSONObject list_data_json = data.GetField("ListFriend");
 
         int count = list_data_json.Count;
         if (count > 0)

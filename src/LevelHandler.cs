@@ -130,7 +130,7 @@ public class LevelHandler : MonoBehaviour
         DictButtonLevelHandler = new Dictionary<string, ButtonLevelHandler>();
         ListGrid = new List<UIGrid>();
         int j = 0;
-        UIGrid GridLevel = new UIGrid();
+        UIGrid GridLevel = null;
         JSONObject JSON_ObjectKey = new JSONObject();
         for (int i = min; i < max; i++)
         {
