@@ -287,16 +287,16 @@ public class FacebookHandler : MonoBehaviour
         // If the app link opens, focus leaves the game and its frames stop until the player comes
         // back; a real time delta of one second or less half a second later is taken as that not
         // having happened, so the web address opens as a fallback.
-        float timeInMenuScene = Time.realtimeSinceStartup;
+        float openTime = Time.realtimeSinceStartup;
 
         Application.OpenURL(facebookApp);
-        StartCoroutine(OpenAddressUnlessAppOpened(timeInMenuScene));
+        StartCoroutine(OpenAddressUnlessAppOpened(openTime));
     }
 
-    IEnumerator OpenAddressUnlessAppOpened(float timeInMenuScene)
+    IEnumerator OpenAddressUnlessAppOpened(float openTime)
     {
         yield return new WaitForSeconds(0.5f);
-        if (Time.realtimeSinceStartup - timeInMenuScene <= 1.0f)
+        if (Time.realtimeSinceStartup - openTime <= 1.0f)
         {
             Application.OpenURL(facebookAddress);
         }

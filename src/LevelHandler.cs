@@ -150,15 +150,15 @@ public class LevelHandler : MonoBehaviour
             // The object name is the zero-based index, while level_id is one-based: index 0 gives
             // level 1 and "A_L_1".
             clone.name = i.ToString();
-            ButtonLevelHandler l = clone.GetComponent<ButtonLevelHandler>();
-            l.level_id = i + 1;
-            l.leaderboard_id = "A_L_" + (i + 1);
-            l.map_player = GameState.DataPlayer[i];
-            l.Initialize();
+            ButtonLevelHandler levelButton = clone.GetComponent<ButtonLevelHandler>();
+            levelButton.level_id = i + 1;
+            levelButton.leaderboard_id = "A_L_" + (i + 1);
+            levelButton.map_player = GameState.DataPlayer[i];
+            levelButton.Initialize();
             JSON_ObjectKey.Add("A_L_" + GameState.DataPlayer[i].Level.ToString());
             // Dictionary.Add throws on a duplicate key; the ids here differ because i only
             // increases.
-            DictButtonLevelHandler.Add(l.leaderboard_id, l);
+            DictButtonLevelHandler.Add(levelButton.leaderboard_id, levelButton);
             j++;
         }
         GridRoot.Reposition();
@@ -172,11 +172,11 @@ public class LevelHandler : MonoBehaviour
 
     void SetPanelPositionOnStart()
     {
-        // With no saved key this reads 0, which is the first page. The panel moves by -a while the
-        // clip offset moves by +a, so a = 600 gives x -600 and offset 600.
-        float a = PlayerPrefs.GetFloat("LEVEL_" + world.ToString());
-        panel.transform.localPosition = new Vector3(-a, 0, 0);
-        panel.clipOffset = new Vector3(a, 0, 0);
+        // With no saved key this reads 0, which is the first page. The panel moves by -offset while
+        // the clip offset moves by +offset, so a saved 600 gives x -600 and clip offset 600.
+        float offset = PlayerPrefs.GetFloat("LEVEL_" + world.ToString());
+        panel.transform.localPosition = new Vector3(-offset, 0, 0);
+        panel.clipOffset = new Vector3(offset, 0, 0);
         center.Recenter();
     }
 
